@@ -74,7 +74,7 @@ namespace LeitorCC
                 // The text file is written before the photo, so an error while saving the photo
                 // replaces the saved data with the error message.
                 Image img = Image.FromStream(new MemoryStream(id_data.getPhotoObj().getphoto().GetBytes()));
-                string fl = folder + "\\cc_picture.jpg";
+                string fl = Path.Combine(folder, "cc_picture.jpg");
                 img.Save(fl);
                 Console.WriteLine(string.Format("Picture saved at: {0}", fl));
 

@@ -85,6 +85,7 @@ namespace LeitorCC
                 // This overwrites any data already saved in the same file. If the error happens
                 // before the folder is set, the path becomes "\cc_info.txt" at the drive root.
                 File.WriteAllText(folder + "\\cc_info.txt", "ERROR: Unexpected error: " + e.Message);
+                pt.portugal.eid.PTEID_ReaderSet.releaseSDK();
                 return;
             }
         }

@@ -56,7 +56,7 @@ namespace LeitorCC
                     // The PIN is verified before getAddr because the address can only be read
                     // after the address PIN is accepted. If verification fails, the file keeps
                     // just the identity lines.
-                    if (PIN_address.verifyPin(string.Format("{0}", addresspin), ref triesLeft, true))
+                    if (PIN_address.verifyPin(addresspin, ref triesLeft, true))
                     {
                         pt.portugal.eid.PTEID_Address address = card_address.getAddr();
 
